@@ -3211,7 +3211,7 @@ public class Game : MonoBehaviour
             { "soft_currency_change", GetCoins() - prevCoinCount },
             { "context_of_offer", "End of run"} });
 
-        KongregateWrapper.instance.SendStat("lastscore", maxScore);
+        KongregateWrapper.instance.SendStat("lastscore", score);
 
 		if(score > maxScore)
 		{
@@ -4046,7 +4046,7 @@ public class Game : MonoBehaviour
 
         if (index == selectionIdx)
         {
-            charSelectButtonText.text = "SELECT";
+            charSelectButtonText.text = Locale.Get(-109163077);
         }
     }
 
