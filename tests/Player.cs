@@ -19,6 +19,7 @@ public static class Player
 {
 	public static List<string> log = new List<string>();
 	public static string dataPath;
+	public static string exception;
 
 	static Player()
 	{
@@ -26,7 +27,9 @@ public static class Player
 		Application.logMessageReceived += (text, stack, type) =>
 		{
 			lock(log)
-				log.Add(type == LogType.Exception ? "EXCEPTION " + text + stack : text);
+				log.Add(text);
+			if(type == LogType.Exception)
+				exception = text + stack;
 		};
 	}
 
@@ -73,7 +76,9 @@ public static class Player
 	// the app started again on the same phone
 	public static Game Restart()
 	{
-		log.Clear();
+		lock(log)
+			log.Clear();
+		exception = null;
 		Game game = Program.Load(dataPath, 7);
 		Do("wait 1.5");
 		return game;
@@ -84,7 +89,6 @@ public static class Player
 		foreach(string command in commands)
 		{
 			Program.Execute(command);
-			string exception = log.FirstOrDefault(l => l.StartsWith("EXCEPTION"));
 			Assert.True(exception == null, exception);
 		}
 	}

@@ -209,7 +209,7 @@ public class RuleTests
 		NewPhone();
 		Do("click OnCharacterSelectionButton", "click OnCharacterSelectionNextButton", "click OnCharacterSelectionConfirmButton", "wait 0.1");
 		Debug.LogException(new InvalidOperationException("broken"));
-		log.Clear();
+		exception = null;
 		string report = File.ReadAllText(Directory.GetFiles(dataPath, "crash-*.txt").Single());
 		Assert.Contains("broken", report);
 		Assert.Contains("game: CHARACTER_SELECTION", report);
