@@ -233,7 +233,7 @@ namespace UnityEngine
 		//---------------------------
 		internal GameObject Clone(Transform parent)
 		{
-			GameObject clone = new GameObject(parent == null ? name + "(Clone)" : name, inScene || parent == null);
+			GameObject clone = new GameObject(parent == null ? name + "(Clone)" : name, parent == null || parent.gameObject.inScene);
 			clone.tag = tag;
 			clone.active = active;
 			clone.transform.localPosition = transform.localPosition;

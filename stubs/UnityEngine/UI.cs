@@ -52,7 +52,15 @@ namespace UnityEngine.UI
 	public class Image : Behaviour
 	{
 		public Sprite sprite;
-		public float fillAmount = 1f;
+
+		float fill = 1f;
+
+		// kept between 0 and 1, as in Unity
+		public float fillAmount
+		{
+			get { return fill; }
+			set { fill = value < 0f ? 0f : (value > 1f ? 1f : value); }
+		}
 	}
 
 	public class Button : Behaviour
