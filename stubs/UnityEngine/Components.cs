@@ -152,7 +152,6 @@ namespace UnityEngine
 
 	public struct Bounds
 	{
-		public Vector3 center;
 		public Vector3 size;
 	}
 
@@ -164,7 +163,6 @@ namespace UnityEngine
 			get
 			{
 				Bounds b = new Bounds();
-				b.center = transform.position;
 				b.size = transform.lossyScale;
 				return b;
 			}
