@@ -15,7 +15,7 @@ namespace UnityEngine
 		static HashSet<Component> started = new HashSet<Component>();
 		static List<Scheduled> scheduled = new List<Scheduled>();
 		static List<Action> posted = new List<Action>();
-		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
 		public static int frameCount;
 		public static bool quitRequested;
@@ -183,9 +183,8 @@ namespace UnityEngine
 
 		static MethodInfo FindMethod(Type type, string name, int argCount)
 		{
-			string key = type.FullName + "." + name + "/" + argCount;
 			MethodInfo found;
-			if(methods.TryGetValue(key, out found))
+			if(methods.TryGetValue((type, name, argCount), out found))
 				return found;
 			for(Type t = type; t != null && found == null; t = t.BaseType)
 			{
@@ -195,7 +194,7 @@ namespace UnityEngine
 						found = m;
 				}
 			}
-			methods[key] = found;
+			methods[(type, name, argCount)] = found;
 			return found;
 		}
 
