@@ -1,9 +1,11 @@
 // The host: does Unity's part for Bouncy Kingdom with the engine stand-in. It loads the scene,
 // runs its frames and turns typed commands, one a line, into touches, keys and UI events.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using com.dalsavex.flappyrings;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -13,6 +15,18 @@ public static class Program
 	const int FRAMES_PER_SECOND = 60;
 
 	static readonly string[] EFFECTS = { "JumpFX(Clone)", "RingFX(Clone)", "ExplosionMobile(Clone)", "Ragdoll(Clone)" };
+
+	// the methods of Game that the scene's buttons call
+	static readonly string[] BUTTONS =
+	{
+		"OnRestartButton", "OnContinueButton", "OnSkipContinueButton",
+		"OnCharacterSelectionButton", "OnCharacterSelectionNextButton", "OnCharacterSelectionPrevButton",
+		"OnCharacterSelectionConfirmButton", "OnExitCharacterSelectionButton", "OnGachaBoxButton", "OnStoreFreeCoins",
+		"OnNoMoreFreeCoins", "OnRestoreButton", "OnKongregateButton", "OnKongregateMoreGamesButton",
+		"OnMoreHBGamesButton", "OnLeaderboardButton", "OnAchievementButton", "OnShareButton", "OnRateAppButton",
+		"OnLaterRateAppButton", "OnCancelRateButton", "OnExitConfirmationOk", "OnExitConfirmationCancel",
+		"OnShowHideTabButton", "ResetAndDeleteData"
+	};
 
 	static Game game;
 
@@ -26,7 +40,7 @@ public static class Program
 			if(args[i] == "--data")
 				dataPath = args[i + 1];
 			else if(args[i] == "--seed")
-				seed = int.Parse(args[i + 1]);
+				seed = int.Parse(args[i + 1], CultureInfo.InvariantCulture);
 		}
 
 		Load(dataPath, seed);
@@ -236,17 +250,17 @@ public static class Program
 				Engine.Step();
 				break;
 			case "click":
-				Click(arg, words.Length > 2 ? int.Parse(words[2]) : (int?)null);
+				Click(arg);
 				break;
 			case "toggle":
 				Toggle toggle = GameObject.Find(arg).GetComponent<Toggle>();
 				toggle.isOn = !toggle.isOn;
 				break;
 			case "drag":
-				Drag(float.Parse(arg));
+				Drag(float.Parse(arg, CultureInfo.InvariantCulture));
 				break;
 			case "wait":
-				for(int frames = Mathf.RoundToInt(float.Parse(arg) * FRAMES_PER_SECOND); frames > 0 && !Engine.quitRequested; --frames)
+				for(int frames = Mathf.RoundToInt(float.Parse(arg, CultureInfo.InvariantCulture) * FRAMES_PER_SECOND); frames > 0 && !Engine.quitRequested; --frames)
 					Engine.Step();
 				break;
 			case "pause":
@@ -254,6 +268,10 @@ public static class Program
 				break;
 			case "resume":
 				Engine.Pause(false);
+				break;
+			case "music":
+				if(arg == "on" || arg == "off")
+					CustomActivity.otherMusicPlaying = arg == "on";
 				break;
 			case "screen":
 				PrintScreen();
@@ -264,23 +282,22 @@ public static class Program
 			case "":
 				break;
 			default:
-				Console.WriteLine("commands: tap | key escape | click <Game method> [int] | toggle <scene path> | drag <pixels> | wait <seconds> | pause | resume | screen | quit");
+				Console.WriteLine("commands: tap | key escape | click <button method> | toggle <scene path> | drag <pixels> | wait <seconds> | pause | resume | music on|off | screen | quit");
 				break;
 		}
 	}
 
-	// a UI button calling that public method of Game
-	static void Click(string method, int? arg)
+	// a UI button of the scene calling its method of Game
+	static void Click(string method)
 	{
-		MethodInfo m = typeof(Game).GetMethod(method, arg.HasValue ? new Type[] { typeof(int) } : Type.EmptyTypes);
-		if(m == null)
+		if(Array.IndexOf(BUTTONS, method) < 0)
 		{
-			Console.WriteLine("Game has no button method " + method);
+			Console.WriteLine("There is no button " + method);
 			return;
 		}
 		try
 		{
-			m.Invoke(game, arg.HasValue ? new object[] { arg.Value } : null);
+			typeof(Game).GetMethod(method, Type.EmptyTypes).Invoke(game, null);
 		}
 		catch(TargetInvocationException e)
 		{

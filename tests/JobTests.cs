@@ -238,8 +238,7 @@ public class JobTests
 		Do("wait 0.1");
 		Assert.Equal(1f, AudioListener.volume);
 
-		CustomActivity.otherMusicPlaying = true;
-		Do("pause");
+		Do("music on", "pause");
 		Assert.Equal(0f, AudioListener.volume);
 	}
 

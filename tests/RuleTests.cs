@@ -1,6 +1,7 @@
 // The rules that the jobs rest on.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -97,6 +98,30 @@ public class RuleTests
 		Assert.True(Logged("Purchase Restored"));
 		Do("click OnCharacterSelectionButton", "click OnCharacterSelectionNextButton");
 		Assert.Equal("SELECT", Text(CHARACTER + "ConfirmButton/Text"));
+	}
+
+	[Fact]
+	public void Start_TypedNumbersTakeAPointInEveryLanguage_ClickPressesOnlyTheScenesButtons()
+	{
+		NewPhone();
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			float start = Time.time;
+			Do("wait 0.5");
+			Assert.Equal(0.5f, Time.time - start, 1);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+
+		Do("click AddCoins 1000", "click UnlockCharacterInScreen 15", "click OnCharacterSelectionButton");
+		Assert.Equal(0, Coins);
+		Do("click OnCharacterSelectionPrevButton", "click OnCharacterSelectionPrevButton", "click OnCharacterSelectionPrevButton", "click OnCharacterSelectionPrevButton", "click OnCharacterSelectionPrevButton", "wait 1");
+		Assert.Equal("Dracula", Text(CHARACTER + "Name"));
+		Assert.Equal("BUY US$ 0.99", Text(CHARACTER + "ConfirmButton/Text"));
 	}
 
 	[Fact]
