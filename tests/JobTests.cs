@@ -105,6 +105,10 @@ public class JobTests
 		Do("click OnRestartButton", "wait 11", "click OnSkipContinueButton", "wait 0.1");
 		Assert.Equal(Game.GameState.MAIN_MENU, game.gameState);
 		Assert.True(Logged("ShowInterstitial For Real"));
+
+		game.adsInterval = 0;
+		Do("click OnRestartButton", "wait 11", "click OnSkipContinueButton", "wait 0.1");
+		Assert.Single(log, line => line.Contains("ShowInterstitial For Real"));
 	}
 
 	[Fact]

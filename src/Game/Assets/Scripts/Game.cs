@@ -1008,7 +1008,7 @@ public class Game : MonoBehaviour
     int GetCharacterUnlockedCount()
     {
         int unlockedCount = 0;
-        for(int i = 1; i < 19; ++i)
+        for(int i = 1; i <= (int)Characters.KONGBOT + 1; ++i)
         {
             if((unlockedChars & (1<<i)) != 0)
                 ++unlockedCount;
@@ -1663,7 +1663,7 @@ public class Game : MonoBehaviour
 
 					if (lives <= 0 && !isRoundOver)
 					{
-						Vector3 pushDir = playerTransform.position - ring.transform.position;
+						Vector3 pushDir = playerTransform.position - explosionTransform.position;
 						pushDir.Normalize();
 						impulse.x = pushDir.x * EXPLOSION_POWER;
 						impulse.y = pushDir.y * EXPLOSION_POWER;
@@ -2271,7 +2271,7 @@ public class Game : MonoBehaviour
 		ReturnWarningFeedback(ring);
 		SetRingFXAtPosition(ring.transform.position);
 
-		if (ring.time < nearDeathTime)
+		if (ring.time < tempNearDeathTime)
 		{
 			nearDeathText.transform.position = Camera.main.WorldToScreenPoint(ring.transform.position - Vector3.up);
 			nearDeathText.enabled = true;
@@ -3297,7 +3297,7 @@ public class Game : MonoBehaviour
             ShowMainMenu();
         }
 
-		if(adsInterval == 0 || (interstitialCycle % adsInterval) == 0 && interstitialCycle > 0)
+		if(adsInterval != 0 && (interstitialCycle % adsInterval) == 0 && interstitialCycle > 0)
 		{
 			monetization.ShowInterstitial();
 		}
@@ -3331,7 +3331,7 @@ public class Game : MonoBehaviour
 		mainMenuAnimator.Play("in");
         inGameScoreAnimator.Play("out");
 
-		characterAlertAnimator.Play(!IsAllCharacterUnlocked() && GetCoins() > gachaPrices[priceIdx] ? "on" : "off");
+		characterAlertAnimator.Play(!IsAllCharacterUnlocked() && GetCoins() >= gachaPrices[priceIdx] ? "on" : "off");
 
         KongregateAPI.GetAPI().Analytics.AddEvent("main_menu", new Dictionary<string, object> {
             { "character_played", CharactersStringIDs[(int)characterOrder[characterInUse]]}});
@@ -3797,9 +3797,9 @@ public class Game : MonoBehaviour
 
 	    starInput = true;
 	    starCount = idx+1;
-	    for(int i = 0; i < idx; ++i)
+	    for(int i = 0; i < starToggles.Length; ++i)
 	    {
-		starToggles[i].isOn = true;
+		starToggles[i].isOn = i <= idx;
 	    }
 	    starInput = false;
 
