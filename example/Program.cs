@@ -235,6 +235,7 @@ public static class Program
 	{
 		string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		string arg = words.Length > 1 ? words[1] : null;
+		float number;
 		switch(words.Length == 0 ? string.Empty : words[0])
 		{
 			case "tap":
@@ -253,14 +254,23 @@ public static class Program
 				Click(arg);
 				break;
 			case "toggle":
-				Toggle toggle = GameObject.Find(arg).GetComponent<Toggle>();
+				Toggle toggle;
+				if(arg == null || !GameObject.Find(arg).TryGetComponent(out toggle))
+				{
+					Console.WriteLine("There is no toggle " + arg);
+					break;
+				}
 				toggle.isOn = !toggle.isOn;
 				break;
 			case "drag":
-				Drag(float.Parse(arg, CultureInfo.InvariantCulture));
+				if(!float.TryParse(arg, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number))
+					goto default;
+				Drag(number);
 				break;
 			case "wait":
-				for(int frames = Mathf.RoundToInt(float.Parse(arg, CultureInfo.InvariantCulture) * FRAMES_PER_SECOND); frames > 0 && !Engine.quitRequested; --frames)
+				if(!float.TryParse(arg, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number))
+					goto default;
+				for(int frames = Mathf.RoundToInt(number * FRAMES_PER_SECOND); frames > 0 && !Engine.quitRequested; --frames)
 					Engine.Step();
 				break;
 			case "pause":

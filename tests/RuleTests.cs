@@ -101,7 +101,7 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void Start_TypedNumbersTakeAPointInEveryLanguage_ClickPressesOnlyTheScenesButtons()
+	public void Start_TypedNumbersTakeAPointInEveryLanguage_AMistypedCommandEndsNothing_ClickPressesOnlyTheScenesButtons()
 	{
 		NewPhone();
 		CultureInfo culture = CultureInfo.CurrentCulture;
@@ -117,6 +117,7 @@ public class RuleTests
 			CultureInfo.CurrentCulture = culture;
 		}
 
+		Do("wait", "wait half", "drag", "toggle", "toggle MenuCanvas/MainMenu/Tab/Sound");
 		Do("click AddCoins 1000", "click UnlockCharacterInScreen 15", "click OnCharacterSelectionButton");
 		Assert.Equal(0, Coins);
 		Do("click OnCharacterSelectionPrevButton", "click OnCharacterSelectionPrevButton", "click OnCharacterSelectionPrevButton", "click OnCharacterSelectionPrevButton", "click OnCharacterSelectionPrevButton", "wait 1");
