@@ -520,9 +520,6 @@ public class MonetizationWrapper : MonoBehaviour {
 				data.Add(AdEventConsts.Keys.ad_type, AdEventConsts.Values.type_rewarded_video);
 				CacheRewardedVideo();
 				bool finishedWithSuccess = result.Message == "CLOSE_FINISHED";
-				if(finishedWithSuccess) {
-					KongregateAPI.GetAPI().Analytics.AddEvent(AdEventConsts.Event.end, data);
-				}
 				earnedReward = (result.Status == AdStatus.OK) && finishedWithSuccess;
 				if(game.gameState == Game.GameState.CONTINUE_SCREEN) {
 					data.Add(AdEventConsts.Keys.context_of_offer, AdEventConsts.Values.context_end_of_run);
@@ -550,6 +547,7 @@ public class MonetizationWrapper : MonoBehaviour {
 				CacheInterstitial();
 				break;
 		}
+		KongregateAPI.GetAPI().Analytics.AddEvent(AdEventConsts.Event.end, data);
 	}
 
 	void OnCurrencyResponse(VirtualCurrencyResponse response) {
