@@ -320,7 +320,10 @@ public class JobTests
 		Assert.Equal("BUY US$ 0.99", Text(CHARACTER + "ConfirmButton/Text"));
 		Assert.Equal("350", Text("CanvasCharacter/Gacha/Cost"));
 
-		Do("click ResetAndDeleteData");
+		Do("click ResetAndDeleteData", "click OnExitCharacterSelectionButton");
+		Do("click OnRestartButton", "wait 11", "click OnSkipContinueButton", "wait 0.1", "click OnCharacterSelectionButton");
+		Assert.Equal("0", Text(MENU + "GameScore/highest"));
+		Assert.Equal("100", Text("CanvasCharacter/Gacha/Cost"));
 		Restart();
 		Assert.Equal("0", Text(MENU + "GameScore/highest"));
 		Do("click OnCharacterSelectionButton", "click OnCharacterSelectionNextButton");

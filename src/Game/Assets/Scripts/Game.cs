@@ -2283,7 +2283,7 @@ public class Game : MonoBehaviour
 			++points;
 			++nearDeathCounter;
 
-			if (nearDeathCounter > 25)
+			if (nearDeathCounter >= 25)
 				services.ReportProgress("ACHIEVEMENT_ID_NICK_OF_TIME_25", 100, ReportProgressCallback);
 		}
 
@@ -4310,6 +4310,8 @@ public class Game : MonoBehaviour
     {
         coinsCount = 0;
         score = 0;
+        maxScore = 0;
+        priceIdx = 0;
         unlockedChars = 0;
         DeleteSaveData();
 		UnlockCharacter(0);
