@@ -738,16 +738,16 @@ public class Game : MonoBehaviour
 
 		SetAllUIReferenceLifeTheUniverseAndEverything();
 
-		ringPool = new Pool<Ring>(new Pool<Ring>.CreateCallback(CreateRing), 15);
-		enemyPool = new Pool<Enemy>(new Pool<Enemy>.CreateCallback(CreateEnemy), 5);
-		warningPool = new Pool<Warning>(new Pool<Warning>.CreateCallback(CreateWarning), 15);
-		ringFXPool = new Pool<RingFX>(new Pool<RingFX>.CreateCallback(CreateRingFX), 15);
+		ringPool = new Pool<Ring>(CreateRing, 15);
+		enemyPool = new Pool<Enemy>(CreateEnemy, 5);
+		warningPool = new Pool<Warning>(CreateWarning, 15);
+		ringFXPool = new Pool<RingFX>(CreateRingFX, 15);
 		
-		powerUpCleanPool = new Pool<PowerUp>(new Pool<PowerUp>.CreateCallback(CreatePowerUpClean), 5);
-		powerUpFreezePool = new Pool<PowerUp>(new Pool<PowerUp>.CreateCallback(CreatePowerUpFreeze), 5);
-		powerUpResetPool = new Pool<PowerUp>(new Pool<PowerUp>.CreateCallback(CreatePowerUpReset), 5);
+		powerUpCleanPool = new Pool<PowerUp>(CreatePowerUpClean, 5);
+		powerUpFreezePool = new Pool<PowerUp>(CreatePowerUpFreeze, 5);
+		powerUpResetPool = new Pool<PowerUp>(CreatePowerUpReset, 5);
 
-		coinPool = new Pool<Coin>(new Pool<Coin>.CreateCallback(CreateCoin), 15);
+		coinPool = new Pool<Coin>(CreateCoin, 15);
 
 		playerGO = (GameObject)Instantiate(ballPrefab, Vector3.zero, Quaternion.identity);
 		playerTransform = playerGO.transform;
@@ -2302,7 +2302,7 @@ public class Game : MonoBehaviour
 		if (coinMultiplierIdx < coinMultiplierValues.Length && score > coinMultiplierValues[coinMultiplierIdx])
 		{
 			++coinMultiplierIdx;
-			coinMultiplierText.text = StupidGC.ToString(new object[] { Locale.Get(-312030186), coinMultiplierIdx + 1 });
+			coinMultiplierText.text = StupidGC.ToString(Locale.Get(-312030186), coinMultiplierIdx + 1);
 			coinMultiplierAnimator.Play("in");
 			soundManager.Play(SoundIDs.COIN_MULT);
 		}
@@ -2343,7 +2343,7 @@ public class Game : MonoBehaviour
 		}
 
 		if (HasSkill(characterInUse, (int)Skills.COMBO_BY_TIME))
-			comboTimeText.text = StupidGC.ToString(new object[] { "x", comboCount });
+			comboTimeText.text = StupidGC.ToString("x", comboCount);
 		else
 			CheckNoHandsTextToAppear(ring);
 
@@ -2601,7 +2601,7 @@ public class Game : MonoBehaviour
 				plusMsgs[i].gameObject.SetActive(true);
 				plusMsgs[i].position = Camera.main.WorldToScreenPoint(worldPos);
 				plusMsgsTime[i] = 1f;
-				plusMsgsText[i].text = StupidGC.ToString(new object[] { "+", count });
+				plusMsgsText[i].text = StupidGC.ToString("+", count);
 
 				int fontSize = 26 + (count - 1) * 6;
 				if (fontSize > 56)
@@ -2623,7 +2623,7 @@ public class Game : MonoBehaviour
 				plusCoinMsgs[i].gameObject.SetActive(true);
 				plusCoinMsgs[i].position = Camera.main.WorldToScreenPoint(worldPos);
 				plusCoinTime[i] = 1f;
-				plusCoinText[i].text = StupidGC.ToString(new object[] { "+", amount });
+				plusCoinText[i].text = StupidGC.ToString("+", amount);
 				plusCoinAnimators[i].Play("in");
 				return;
 			}
@@ -2829,7 +2829,7 @@ public class Game : MonoBehaviour
 	
 	void SetAllUIReferenceLifeTheUniverseAndEverything()
     {
-        uiScreens = new GameObject[(int)(UI_SCREEN_LEN)];
+        uiScreens = new GameObject[UI_SCREEN_LEN];
         uiScreens[UI_SCREEN_GAMEPLAY] = GameObject.Find("GameplayCanvas");
         uiScreens[UI_SCREEN_MENU] = GameObject.Find("MenuCanvas/MainMenu");
         uiScreens[UI_SCREEN_RATE] = GameObject.Find("MenuCanvas/RateThisApp");
@@ -2905,9 +2905,9 @@ public class Game : MonoBehaviour
 
 		specialIcon = uiScreens[UI_SCREEN_GAMEPLAY].transform.FindChild("Special").gameObject;
 
-		skillIcons = new GameObject[(int)(ICON_TIMECOMBO_IDX + 1)];
-		skillImages = new Image[(int)(ICON_TIMECOMBO_IDX + 1)];
-		skillIconAnimators = new Animator[(int)(ICON_TIMECOMBO_IDX + 1)];
+		skillIcons = new GameObject[ICON_TIMECOMBO_IDX + 1];
+		skillImages = new Image[ICON_TIMECOMBO_IDX + 1];
+		skillIconAnimators = new Animator[ICON_TIMECOMBO_IDX + 1];
 		
 		skillIcons[ICON_FREEZE_IDX] = specialIcon.transform.FindChild("Freeze").gameObject;
 		skillIcons[ICON_REMOVE_IDX] = specialIcon.transform.FindChild("Remove").gameObject;
@@ -2915,7 +2915,7 @@ public class Game : MonoBehaviour
 		skillIcons[ICON_SHIELD_IDX] = specialIcon.transform.FindChild("Shield").gameObject;
 
 		skillIcons[ICON_TIMECOMBO_IDX] = specialIcon.transform.FindChild("Combo").gameObject;
-		comboTimeText = skillIcons[(int)(ICON_TIMECOMBO_IDX)].transform.Find("icon/combo").GetComponent<Text>();
+		comboTimeText = skillIcons[ICON_TIMECOMBO_IDX].transform.Find("icon/combo").GetComponent<Text>();
 
 		for (int i = ICON_REMOVE_IDX; i <= ICON_TIMECOMBO_IDX; ++i)
 		{
@@ -3957,7 +3957,7 @@ public class Game : MonoBehaviour
 
     public void UnlockCharacter(Characters charId)
     {
-        unlockedChars = unlockedChars | (1 << (((int)charId + 1) & 31));
+        unlockedChars = unlockedChars | (1 << ((int)charId + 1));
 
         SaveData(UNLOCKED_CHARS, unlockedChars, UNLOCKED_SEC_CODE);
 
@@ -4078,9 +4078,7 @@ public class Game : MonoBehaviour
 
     int GetKongBotSelectionIdx()
     {
-        Characters[] charOrder = characterOrder;
-
-        for (int i = 0; i < charOrder.Length; ++i)
+        for (int i = 0; i < characterOrder.Length; ++i)
         {
             if (characterOrder[i] == Characters.KONGBOT)
             {
