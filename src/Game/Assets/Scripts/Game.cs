@@ -878,9 +878,9 @@ public class Game : MonoBehaviour
 
 		tutorialCount = tutorialTimes;
 
-        int hasSound = PlayerPrefs.GetInt(HAS_SOUND, 1);
+        int hasSound = PlayerPrefs.GetInt(HAS_SOUND, SOUND_ON);
 
-        if (hasSound == 0)
+        if (hasSound == SOUND_OFF)
         {
             soundOnToggle.isOn = false;
         }
@@ -2018,7 +2018,7 @@ public class Game : MonoBehaviour
 				{
 					AddPowerUpIconToGame((PowerUp.Type)powerUpType, pool, playerTransform.position);
 					skillIconAnimators[skillIconIdx].Play("special_activate");
-					rndSkill = UnityEngine.Random.Range(0, 3);
+					rndSkill = UnityEngine.Random.Range(0, (int)PowerUp.Type.LEN);
 					EnableSkillIcon(characterInUse);
 				}
 				else
@@ -3236,7 +3236,7 @@ public class Game : MonoBehaviour
 		ChangeState(GameState.IN_GAME);
 		EnableUIScreen(UI_SCREEN_GAMEPLAY);
 
-		rndSkill = UnityEngine.Random.Range(0, 3);
+		rndSkill = UnityEngine.Random.Range(0, (int)PowerUp.Type.LEN);
         EnableSkillIcon(characterInUse);
 
         duration = 0;
@@ -3601,7 +3601,7 @@ public class Game : MonoBehaviour
 		charSelectionAnimator.Play("out");
 		moreCoinsAnimator.Play("out");
 
-		StartFreeCoinsTimeout(EXPLOSION_POWER);
+		StartFreeCoinsTimeout(10f);
     }
 
 	public void StartFreeCoinsTimeout(float t)
